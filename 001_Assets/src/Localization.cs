@@ -3,10 +3,10 @@ using UnityEngine;
 
 public class Localization : MonoBehaviour
 {
-    public static List<string> languages;
-    public static List<SystemLanguage> systemLanguages;
+    public static List<string> languages = new List<string> { "en", "fr", "es", "it", "pl", "pt" };
+    public static List<SystemLanguage> systemLanguages = new List<SystemLanguage> { SystemLanguage.English, SystemLanguage.French, SystemLanguage.Spanish, SystemLanguage.Italian, SystemLanguage.Polish, SystemLanguage.Portuguese };
 
-    private static string _language;
+    private static string _language = "";
 
     public static string language { get { if (_language == "") { ChangeLanguage(PlayerPrefs.GetString("Language", GetLanguage(Application.systemLanguage)), false); } return _language; } private set { _language = value; } }
 

@@ -631,7 +631,7 @@ public class OnlineDataRetriever
         yield break;
     }
 
-    public static IEnumerator GetBuildSize(string updateURL, UnityAction<long> onFinished)
+    public static IEnumerator GetBuildSize(string updateURL, UnityAction<long> onFinished = null)
     {
         if (sizesCache == null)
             sizesCache = new Dictionary<string, long>();

@@ -115,7 +115,7 @@ public class SettingsPopup : MonoBehaviour {
                                         else if (state == RentavexVersionManager.State.Unsupported)
                                             subType = 2;
 
-                                        button.Setup(Localization.getRentavexUpdater("rentavexSelfUpdater"), subType == -1 ? SettingsButton.ButtonType.Button : SettingsButton.ButtonType.Info, subType, true);
+                                        button.Setup(Localization.getRentavexUpdater("rentavexSelfUpdater"), subType == -1 ? SettingsButton.ButtonType.Button : SettingsButton.ButtonType.Update, subType, true);
                                     }
                                     break;
                                 case SettingsButton.ActionType.Click: {

@@ -7,7 +7,7 @@ public static class Decrypt
 
     private static string secondaryKey = "";
     
-    private static void Awake()
+    static Decrypt()
     {
         DecryptKey();
     }

@@ -78,7 +78,7 @@ public class DiscordController : MonoBehaviour
         if (!DiscordIsRunning)
             return false;
 
-        Activity activity = new Discord.Activity
+        Discord.Activity activity = new Discord.Activity
         {
             State = state,
             Details = details,

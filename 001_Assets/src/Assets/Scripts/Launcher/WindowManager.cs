@@ -324,7 +324,7 @@ public class WindowManager : MonoBehaviour {
             new OptionButton("unix_desktopWarning_dontShowAgain", DialogPopup.green, PopupsManager.Dialog.CreateButtonAction(delegate () {
                 PlayerPrefs.SetInt("non_desktop", 1);
             }), OptionButton.TextMode.FirstToUpper, true)
-        }, hideNoButton: true, closeCallback: PopupsManager.Dialog.Cancel);
+        }, hasCancel: false, _enterAction: PopupsManager.Dialog.Cancel);
     }
 
     #endregion

@@ -45,6 +45,9 @@ public class UpdaterManager : MonoBehaviour
     // Bool
     public class BoolEvent : UnityEvent<bool> { }
     
+    // canClose values
+    public static class YesNo { public const int No = 0, Yes = 1, ReadyForInstall = 2; }
+    
     // Events
     public UnityEvent gameChangedCallback         = new UnityEvent();
     public StateEvent updateStateCallback         = new StateEvent();

@@ -1,0 +1,13 @@
+public enum Game
+{
+    Nothing,
+    IFSCL,
+    LyokoConquerors
+}
+
+public enum Platform
+{
+    Win,
+    Linux,
+    Mac
+}
