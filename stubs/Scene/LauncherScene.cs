@@ -167,7 +167,7 @@ public static class LauncherScene
             go.AddComponent<Button>().onClick.AddPersistentListener(new UnityAction(side.OnClick));
             Make<Image>("Small", Make<Image>("Images", go.transform).transform);
             Text("Text", go.transform);
-            MakeButton("Tooltip", go.transform, side.OnTooltipClick, false);
+            MakeButton("Tooltip", go.transform, side.OnTooltipClick, false).gameObject.AddComponent<CanvasGroup>().ignoreParentGroups = true;
         }
     }
 

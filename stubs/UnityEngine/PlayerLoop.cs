@@ -200,12 +200,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled)
                     Lifecycle.Call(mb, "LateUpdate");
-            onFrameEnd?.Invoke();
             RunCoroutines(true);
 
             foreach (Object o in pendingDestroy.ToArray())
                 Object.DestroyImmediate(o);
             pendingDestroy.Clear();
+            onFrameEnd?.Invoke();
         }
 
         // Runs frames at Application.targetFrameRate until the application quits.

@@ -47,7 +47,7 @@ namespace UnityEngine.UI
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic;
 
-        // A selectable takes input when it and every CanvasGroup above it are interactable.
+        // A selectable takes input when it and every CanvasGroup above it (up to one that ignores its parents) are interactable.
         public bool IsInteractable()
         {
             if (!interactable)
@@ -57,6 +57,8 @@ namespace UnityEngine.UI
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 if (group != null && !group.interactable)
                     return false;
+                if (group != null && group.ignoreParentGroups)
+                    break;
             }
             return true;
         }

@@ -212,7 +212,7 @@ public class UpdaterManager : MonoBehaviour
     public string exePath => gamePath + Path.DirectorySeparatorChar + gameName + ".x86_64";
     public string saLoc => gamePath + Path.DirectorySeparatorChar + game + Decrypt.Destlit("QO{a}1lxdl$hGr>BwiOzx5");
     public string SavedDataPath  { get; private set; }
-    public string LAPIPath => SavedDataPath + Path.DirectorySeparatorChar + "LyokoAPI_UserFile";
+    public string LAPIPath => SavedDataPath == "" ? "" : SavedDataPath + Path.DirectorySeparatorChar + "LyokoAPI_UserFile";
     
     // Drive
     public static DriveInfo gameDrive
