@@ -198,7 +198,7 @@ namespace Translations
 				   "O Rentavex Launcher não pôde estabelecer uma conexão com a Internet.\nIsso pode ser por que seu computador não está conectado ou o teu firewall está a impedir a conexão.\nPodes tentar mais tarde, após verificar ambas as possíveis causas."
 			       );
 
-			AddRow("stateBeta_popup",
+			AddRow("stateNewer_popup",
 			       "This is awkward... you shouldn't really be here.\nIf you don't know how you ended up with a version of the game newer than the latest published version, feel free to let us know in the #rentavex_launcher channel in the linked Discord server and we'll check what has been the problem.",
 			       "C'est étrange... Vous ne devriez pas être dans cette situation.\nSi vous ne savez pas comment vous vous êtes retrouvés avec une version du jeu plus récente que la dernière version publiée, merci de nous contacter sur le channel #rentavex_launcher du serveur Discord, et nous verrons ça ensemble d'où viens le problème.",
 				   "Esto es raro... en realidad no deberías estar aquí.\nSi no sabes cómo has acabado teniendo una versión del juego más nueva que la más reciente publicada, no dudes en hacérnoslo saber en el canal #rentavex_launcher (en inglés) u #only_es (en español) del servidor de Discord vinculado, y miraremos cuál ha sido el problema.",
