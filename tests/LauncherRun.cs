@@ -76,6 +76,14 @@ public sealed class LauncherRun : IDisposable
         return this;
     }
 
+    // Closes the launcher and starts it again on the same folders, PlayerPrefs and data.
+    public LauncherRun Restart()
+    {
+        PlayerLoop.Shutdown();
+        Application.ResetEvents();
+        return Start();
+    }
+
     static Dictionary<FieldInfo, Func<object>> firstValues;
 
     // Every static field of the launcher's scripts and stand-ins back to its first value, as in a new process.
@@ -130,11 +138,13 @@ public sealed class LauncherRun : IDisposable
     public string Screen { get { return PlayerConsole.Screen(); } }
     public string Printed { get { return Output.ToString(); } }
 
-    // Runs one console command, then a frame.
+    // Runs one console command (or several separated by " ; ") in a frame, as the console does.
     public LauncherRun Do(string command)
     {
-        PlayerConsole.Execute(command);
+        Action input = () => { foreach (string c in command.Split(" ; ")) PlayerConsole.Execute(c); };
+        PlayerLoop.onInput += input;
         PlayerLoop.RunFrame();
+        PlayerLoop.onInput -= input;
         return this;
     }
 

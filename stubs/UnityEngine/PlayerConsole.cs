@@ -168,14 +168,15 @@ namespace UnityEngine
             }
         }
 
-        // The objects as drawn, back to front: roots in the order made, then their children in order.
+        // The objects as drawn, back to front: roots in the order made, then their children in order (a group at alpha 0 is not seen).
         static IEnumerable<GameObject> Drawn()
         {
             var stack = new Stack<GameObject>(GameObject.all.Where(go => go && go.transform.parent == null).Reverse());
             while (stack.Count > 0)
             {
                 GameObject go = stack.Pop();
-                if (!go || !go.activeSelf)
+                CanvasGroup group = go ? go.GetComponent<CanvasGroup>() : null;
+                if (!go || !go.activeSelf || group != null && group.alpha == 0f)
                     continue;
                 yield return go;
                 for (int i = go.transform.childCount - 1; i >= 0; i--)

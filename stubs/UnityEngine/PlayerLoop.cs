@@ -200,9 +200,15 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled)
                     Lifecycle.Call(mb, "LateUpdate");
+            DestroyPending();
             onFrameEnd?.Invoke();
             RunCoroutines(true);
+            DestroyPending();
+        }
 
+        // As in Unity, objects destroyed during the frame are gone before it is drawn.
+        static void DestroyPending()
+        {
             foreach (Object o in pendingDestroy.ToArray())
                 Object.DestroyImmediate(o);
             pendingDestroy.Clear();
