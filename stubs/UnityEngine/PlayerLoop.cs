@@ -200,12 +200,18 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (mb.started && mb.isActiveAndEnabled)
                     Lifecycle.Call(mb, "LateUpdate");
+            DestroyPending();
             RunCoroutines(true);
+            DestroyPending();
+            onFrameEnd?.Invoke();
+        }
 
+        // As in Unity, objects destroyed during the frame are gone before it is drawn.
+        static void DestroyPending()
+        {
             foreach (Object o in pendingDestroy.ToArray())
                 Object.DestroyImmediate(o);
             pendingDestroy.Clear();
-            onFrameEnd?.Invoke();
         }
 
         // Runs frames at Application.targetFrameRate until the application quits.
