@@ -130,11 +130,13 @@ public sealed class LauncherRun : IDisposable
     public string Screen { get { return PlayerConsole.Screen(); } }
     public string Printed { get { return Output.ToString(); } }
 
-    // Runs one console command, then a frame.
+    // Runs one console command at the input step of a frame, as the console does (keys are held for that frame).
     public LauncherRun Do(string command)
     {
-        PlayerConsole.Execute(command);
+        Action input = () => PlayerConsole.Execute(command);
+        PlayerLoop.onInput += input;
         PlayerLoop.RunFrame();
+        PlayerLoop.onInput -= input;
         return this;
     }
 

@@ -1,0 +1,112 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class GameLifeTests
+{
+    static UpdaterManager Manager { get { return UnityEngine.Object.FindObjectOfType<UpdaterManager>(); } }
+
+    // Decrypt's key is blank, so getVersion reads no version: give the one it would have read, then go on as it does.
+    static void Installed(LauncherRun run, string version)
+    {
+        Directory.CreateDirectory(run.App("IFSCL/IFSCL"));
+        Manager.currentVersion = global::Version.CreateFromFullNumber(version);
+        Manager.SetStateWithOnlineData();
+        run.Do("screen");
+    }
+
+    static void Build(string path, string password, params string[] entries)
+    {
+        using (var zip = new Ionic.Zip.ZipFile { Password = password })
+        {
+            foreach (string entry in entries)
+                zip.AddEntry(entry.Split('=')[0], entry.Split('=').Last());
+            zip.Save(path);
+        }
+    }
+
+    // A real program at the game's executable that runs until it is stopped.
+    static void RealGame(LauncherRun run)
+    {
+        string source = Path.Combine(run.Folder, "game.c");
+        File.WriteAllText(source, "#include <unistd.h>\nint main(void) { pause(); return 0; }\n");
+        Directory.CreateDirectory(run.App("IFSCL/IFSCL"));
+        Process.Start("cc", "-o \"" + run.App("IFSCL/IFSCL.x86_64") + "\" \"" + source + "\"").WaitForExit();
+    }
+
+    static void StopGame(LauncherRun run)
+    {
+        foreach (Process process in Process.GetProcessesByName("IFSCL.x86_64"))
+            if (process.MainModule?.FileName == run.App("IFSCL/IFSCL.x86_64"))
+                process.Kill();
+    }
+
+    [Fact]
+    public void StatusShowsTheStateOfTheInstalledVersionAgainstTheLatest()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("Do you wish to install it? (3.6.2) (0.1 MB)");
+        Installed(run, "3.6.2.0");
+        Assert.Contains("Installed version: 3.6.2", run.Screen);
+        Installed(run, "3.5.0.0");
+        Assert.Contains("You're not running the latest version\n    Current: 3.5.0 → Latest: 3.6.2 (0.1 MB)", run.Screen);
+        Installed(run, "3.7.0.0");
+        Assert.Contains("Your version (3.7.0) is newer than the latest available (3.6.2).", run.Screen);
+    }
+
+    [Fact]
+    public void TabsAndF3SwitchTheGameButNotWhileDownloading()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        run.Do("click Close").Do("key F3");
+        run.WaitScreen("This game is not available for your computer at the moment");
+        Assert.Equal(Game.LyokoConquerors, Manager.game);
+        run.Do("key LeftShift F3");
+        run.WaitScreen("(0.1 MB)");
+        Assert.Contains("Description: IFSCL is a Code Lyoko fan game", run.Screen);
+
+        run.Do("click Install").Do("key F3").Do("click LyokoConquerors");
+        Assert.Contains("[LyokoConquerors] Lyoko Conquerors (greyed)", run.Screen);
+        Assert.Equal(Game.IFSCL, Manager.game);
+    }
+
+    [Fact]
+    public void CarouselCyclesTheActionsThatApplyFromTheDefaultOfTheState()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        Assert.DoesNotContain("[Next]", run.Screen);
+        Installed(run, "3.6.2.0");
+        Assert.Contains("[Uninstall]", run.Screen);
+        run.Do("click Next");
+        Assert.Contains("[Repair]", run.Screen);
+        Assert.DoesNotContain("[Uninstall]", run.Screen);
+        run.Do("click Next");
+        Assert.Contains("[Uninstall]", run.Screen);
+        Installed(run, "3.5.0.0");
+        Assert.Contains("[Update]", run.Screen);
+        run.Do("click Previous");
+        Assert.Contains("[Uninstall]", run.Screen);
+        Assert.DoesNotContain("[Update]", run.Screen);
+    }
+
+    [Fact]
+    public void InstallDownloadsAndUnpacksTheBuild()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        run.Do("click Install");
+        run.WaitScreen("Downloading version 3.6.2: ");
+        run.WaitScreen("Installation in progress (3.6.2)");
+        Assert.True(run.Until(() => run.Log.Any(l => l.Contains("Installation finished after"))), string.Join("\n", run.Log));
+        Assert.True(File.GetUnixFileMode(run.App("IFSCL/IFSCL.x86_64")).HasFlag(UnixFileMode.UserExecute));
+        Assert.True(File.Exists(run.App("IFSCL/IFSCL/readme.txt")));
+        Assert.False(File.Exists(run.App("IFSCL/FilesToRemoveOnPatch.txt")));
+        Assert.False(File.Exists(run.App("IFSCL.zip")));
+        Assert.False(PlayerPrefs.HasKey("PendingInstallation_IFSCL"));
+    }
+}
