@@ -109,4 +109,90 @@ public class GameLifeTests
         Assert.False(File.Exists(run.App("IFSCL.zip")));
         Assert.False(PlayerPrefs.HasKey("PendingInstallation_IFSCL"));
     }
+
+    [Fact]
+    public void EncryptedBuildAsksItsPasswordAgainUntilItIsRight()
+    {
+        using var run = new LauncherRun();
+        Build(Path.Combine(run.Data, "builds/IFSCL.zip"), "secret", "IFSCL.x86_64=x", "IFSCL/readme.txt=r");
+        run.Start().WaitScreen("Do you wish to install it?");
+        run.Do("click Install");
+        run.WaitScreen("PASSWORD REQUIRED");
+        run.Do("type Password wrong").Do("click OK");
+        run.WaitScreen("Password mismatch");
+        run.Do("type Password secret").Do("click OK");
+        Assert.True(run.Until(() => File.Exists(run.App("IFSCL/IFSCL/readme.txt")) && !File.Exists(run.App("IFSCL.zip"))));
+    }
+
+    [Fact]
+    public void PatchForTheInstalledVersionReplacesOnlyItsFilesAndRemovesTheListedOnes()
+    {
+        using var run = new LauncherRun();
+        Build(Path.Combine(run.Data, "builds/patch.zip"), null, "IFSCL/readme.txt=patched", "FilesToRemoveOnPatch.txt=obsolete.txt");
+        run.SetConfig("patches", "IFSCL", "3.5.0.0;{server}/builds/patch.zip");
+        run.Start().WaitScreen("(0.1 MB)");
+        Directory.CreateDirectory(run.App("IFSCL"));
+        File.WriteAllText(run.App("IFSCL/obsolete.txt"), "");
+        File.WriteAllText(run.App("IFSCL/kept.txt"), "");
+        Installed(run, "3.5.0.0");
+        Assert.Contains("Current: 3.5.0 → Latest: 3.6.2 (patch available)", run.Screen);
+        run.Do("click Update");
+        run.WaitScreen("Downloading version 3.6.2 (");
+        Assert.True(run.Until(() => run.Log.Any(l => l.Contains("Installation finished after"))));
+        Assert.Contains("Starting download from: " + run.Server.Url + "/builds/patch.zip", string.Join("\n", run.Log));
+        Assert.Equal("patched", File.ReadAllText(run.App("IFSCL/IFSCL/readme.txt")));
+        Assert.True(File.Exists(run.App("IFSCL/kept.txt")));
+        Assert.False(File.Exists(run.App("IFSCL/obsolete.txt")) || File.Exists(run.App("IFSCL/FilesToRemoveOnPatch.txt")) || Directory.Exists(run.App("IFSCL_old")));
+    }
+
+    [Fact]
+    public void CheckPatchAvailabilityPicksTheLatestPatchThatAppliesToTheInstalledVersion()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        Func<string, string, PatchData> patch = (v, url) => new PatchData { version = global::Version.CreateFromFullNumber(v.TrimEnd('+')), versionPlus = v.EndsWith("+"), URL = url };
+        Manager.onlineData.patches = new[] { patch("3.4.0.0+", "a"), patch("3.5.0.0", "b"), patch("3.5.1.0", "c"), patch("3.5.1.0+", "") };
+        Manager.currentVersion = global::Version.CreateFromFullNumber("3.5.0.0");
+        Manager.CheckPatchAvailability();
+        Assert.Equal(1, Manager.patchId);
+        Manager.currentVersion = global::Version.CreateFromFullNumber("3.5.2.0");
+        Manager.CheckPatchAvailability();
+        Assert.Equal(0, Manager.patchId);
+        Manager.currentVersion = global::Version.CreateFromFullNumber("3.3.0.0");
+        Manager.CheckPatchAvailability();
+        Assert.False(Manager.patchMode);
+    }
+
+    [Fact]
+    public void DownloadErrorsAndTheSiteUrlGiveTheirStates()
+    {
+        using var run = new LauncherRun();
+        File.WriteAllText(Path.Combine(run.Data, "builds/bad.zip"), "not a zip");
+        using (var huge = File.Create(Path.Combine(run.Data, "builds/huge.zip")))
+            huge.SetLength(DriveInfo.GetDrives().Max(d => { try { return d.AvailableFreeSpace; } catch (Exception) { return 0L; } }) + (1L << 30));
+        run.SetConfig("URL", "IFSCL", "cl.fr");
+        run.Start().WaitScreen("Do you wish to install it?");
+        run.Do("click Install");
+        run.WaitPrinted("open http://en.fansite.example/ifscl/download.cl");
+
+        foreach (var (file, status) in new[] { ("missing.zip", "An error has occurred during the download"), ("bad.zip", "An error has occurred during the download: ") })
+        {
+            run.SetConfig("URL", "IFSCL", "{server}/builds/" + file);
+            run.Do("key F5");
+            run.WaitScreen("Do you wish to install it?");
+            run.Do("click Install");
+            run.WaitScreen(status);
+        }
+
+        run.SetConfig("URL", "IFSCL", "{server}/builds/huge.zip");
+        run.Do("key F5");
+        run.WaitScreen("Do you wish to install it?");
+        run.Do("click Install");
+        Assert.True(run.Until(() => run.Screen.Contains("[tryAgain]"), 5), run.Screen);
+        run.Do("click tryAgain");
+        Assert.True(run.Until(() => run.Screen.Contains("[tryAgain]"), 5), run.Screen);
+        run.Do("click cancel");
+        run.WaitScreen("An error has occurred during the download: ");
+        Assert.False(File.Exists(run.App("IFSCL.zip")));
+    }
 }
