@@ -195,4 +195,109 @@ public class GameLifeTests
         run.WaitScreen("An error has occurred during the download: ");
         Assert.False(File.Exists(run.App("IFSCL.zip")));
     }
+
+    [Fact]
+    public void CancelAsksThenStopsTheDownloadOrPutsBackTheOldCopy()
+    {
+        using var run = new LauncherRun();
+        run.Start().WaitScreen("(0.1 MB)");
+        run.Do("click Install").Do("click Cancel").Do("click no");
+        Assert.Contains("Downloading version 3.6.2", run.Screen);
+        run.Do("click Cancel").Do("click yes");
+        run.WaitScreen("Do you wish to install it?");
+        Assert.False(File.Exists(run.App("IFSCL.zip")));
+
+        Build(Path.Combine(run.Data, "builds/enc.zip"), "secret", "IFSCL/readme.txt=new");
+        run.SetConfig("URL", "IFSCL", "{server}/builds/enc.zip");
+        run.Do("key F5");
+        Directory.CreateDirectory(run.App("IFSCL"));
+        File.WriteAllText(run.App("IFSCL/old.txt"), "");
+        run.WaitScreen("Do you wish to install it?");
+        Installed(run, "3.5.0.0");
+        run.Do("click Update");
+        run.WaitScreen("PASSWORD REQUIRED");
+        run.Do("click PasswordPopup/Cancel").Do("click yes");
+        run.WaitScreen("Retrieving data");
+        Assert.True(File.Exists(run.App("IFSCL/old.txt")));
+        Assert.False(File.Exists(run.App("IFSCL.zip")) || Directory.Exists(run.App("IFSCL_old")));
+    }
+
+    [Fact]
+    public void CrashedInstallationIsOfferedOnTheNextStart()
+    {
+        foreach (string choice in new[] { "crashedInstallResume", "cancel" })
+        {
+            using var run = new LauncherRun();
+            Directory.CreateDirectory(run.App());
+            File.Copy(Path.Combine(run.Data, "builds/IFSCL.zip"), run.App("IFSCL.zip"));
+            File.WriteAllText(Path.Combine(run.Home, "prefs"), "non_desktop\tint\t1\nPendingInstallation_IFSCL\tstring\t3.6.2.0\n");
+            run.Start().WaitScreen("[crashedInstallResume]");
+            run.Do("click " + choice);
+            Assert.True(run.Until(() => !File.Exists(run.App("IFSCL.zip"))));
+            Assert.Equal(choice != "cancel", File.Exists(run.App("IFSCL/IFSCL/readme.txt")));
+        }
+    }
+
+    [Fact]
+    public void UninstallAsksThenWaitsForTheGameToCloseAndDeletesIt()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        RealGame(run);
+        Installed(run, "3.6.2.0");
+        try
+        {
+            run.Do("click Close").Do("click Play");
+            Assert.True(run.Until(() => Manager.isPlaying));
+            run.Do("click Uninstall").Do("click uninstall");
+            run.WaitScreen("[Close]");
+            Assert.True(Directory.Exists(run.App("IFSCL")));
+        }
+        finally
+        {
+            StopGame(run);
+        }
+        run.WaitScreen("Do you wish to install it?");
+        Assert.False(Directory.Exists(run.App("IFSCL")));
+    }
+
+    [Fact]
+    public void PlayStartsTheGameAndClosesTheLauncherWhenAsked()
+    {
+        using var run = new LauncherRun().Start();
+        run.WaitScreen("(0.1 MB)");
+        RealGame(run);
+        Installed(run, "3.6.2.0");
+        try
+        {
+            run.Do("click Play");
+            Assert.True(run.Until(() => Manager.isPlaying));
+            Assert.True(PlayerLoop.isRunning);
+            WindowManager.closeAfterPlay = true;
+            run.Do("click Play");
+            Assert.False(PlayerLoop.isRunning);
+        }
+        finally
+        {
+            StopGame(run);
+        }
+    }
+
+    [Fact]
+    public void RefreshAfterMaintenanceF5AndTheIntervalFetchTheDataAgain()
+    {
+        using var run = new LauncherRun();
+        File.WriteAllText(run.ModeSheet, "2");
+        run.Start().WaitScreen("Maintenance in progress");
+        run.WaitScreen("[Refresh]", 8);
+        File.WriteAllText(run.ModeSheet, "0");
+        run.Do("click Refresh");
+        run.WaitScreen("(3.6.2) (0.1 MB)");
+        run.SetConfig("curVerNum", "IFSCL", "3.7.0.0");
+        run.Do("key F5");
+        run.WaitScreen("(3.7.0) (0.1 MB)");
+        run.SetConfig("curVerNum", "IFSCL", "3.8.0.0");
+        typeof(WindowManager).GetField("lastRefresh", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, DateTime.Now.AddMinutes(-11));
+        run.WaitScreen("(3.8.0) (0.1 MB)");
+    }
 }

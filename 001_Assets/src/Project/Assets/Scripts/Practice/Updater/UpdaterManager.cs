@@ -984,9 +984,6 @@ public class UpdaterManager : MonoBehaviour
 
     void Start()
     {
-        if (!checkDone)
-            Initialize();
-        
         refreshText = refreshButton.GetComponentInChildren<TMP_Text>();
         playText    = playButton.GetComponentInChildren<TMP_Text>();
         UpdateTranslations();
