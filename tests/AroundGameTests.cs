@@ -13,8 +13,7 @@ public class AroundGameTests
         var um = Object.FindObjectOfType<UpdaterManager>();
         Version v = Version.CreateFromFullNumber(version);
         Assert.True(run.Until(() => um.onlineData != null && um.onlineData.knownIssues.Get(v) != null));
-        um.currentVersion = v;
-        um.SetStateWithOnlineData();
+        run.Installed(version);
         run.Do("click Close");
         return um;
     }

@@ -9,15 +9,6 @@ public class GameLifeTests
 {
     static UpdaterManager Manager { get { return UnityEngine.Object.FindObjectOfType<UpdaterManager>(); } }
 
-    // Decrypt's key is blank, so getVersion reads no version: give the one it would have read, then go on as it does.
-    static void Installed(LauncherRun run, string version)
-    {
-        Directory.CreateDirectory(run.App("IFSCL/IFSCL"));
-        Manager.currentVersion = global::Version.CreateFromFullNumber(version);
-        Manager.SetStateWithOnlineData();
-        run.Do("screen");
-    }
-
     static void Build(string path, string password, params string[] entries)
     {
         using (var zip = new Ionic.Zip.ZipFile { Password = password })
@@ -49,11 +40,11 @@ public class GameLifeTests
     {
         using var run = new LauncherRun().Start();
         run.WaitScreen("Do you wish to install it? (3.6.2) (0.1 MB)");
-        Installed(run, "3.6.2.0");
+        run.Installed("3.6.2.0");
         Assert.Contains("Installed version: 3.6.2", run.Screen);
-        Installed(run, "3.5.0.0");
+        run.Installed("3.5.0.0");
         Assert.Contains("You're not running the latest version\n    Current: 3.5.0 → Latest: 3.6.2 (0.1 MB)", run.Screen);
-        Installed(run, "3.7.0.0");
+        run.Installed("3.7.0.0");
         Assert.Contains("Your version (3.7.0) is newer than the latest available (3.6.2).", run.Screen);
     }
 
@@ -80,14 +71,14 @@ public class GameLifeTests
         using var run = new LauncherRun().Start();
         run.WaitScreen("(0.1 MB)");
         Assert.DoesNotContain("[Next]", run.Screen);
-        Installed(run, "3.6.2.0");
+        run.Installed("3.6.2.0");
         Assert.Contains("[Uninstall]", run.Screen);
         run.Do("click Next");
         Assert.Contains("[Repair]", run.Screen);
         Assert.DoesNotContain("[Uninstall]", run.Screen);
         run.Do("click Next");
         Assert.Contains("[Uninstall]", run.Screen);
-        Installed(run, "3.5.0.0");
+        run.Installed("3.5.0.0");
         Assert.Contains("[Update]", run.Screen);
         run.Do("click Previous");
         Assert.Contains("[Uninstall]", run.Screen);
@@ -134,7 +125,7 @@ public class GameLifeTests
         Directory.CreateDirectory(run.App("IFSCL"));
         File.WriteAllText(run.App("IFSCL/obsolete.txt"), "");
         File.WriteAllText(run.App("IFSCL/kept.txt"), "");
-        Installed(run, "3.5.0.0");
+        run.Installed("3.5.0.0");
         Assert.Contains("Current: 3.5.0 → Latest: 3.6.2 (patch available)", run.Screen);
         run.Do("click Update");
         run.WaitScreen("Downloading version 3.6.2 (");
@@ -213,7 +204,7 @@ public class GameLifeTests
         Directory.CreateDirectory(run.App("IFSCL"));
         File.WriteAllText(run.App("IFSCL/old.txt"), "");
         run.WaitScreen("Do you wish to install it?");
-        Installed(run, "3.5.0.0");
+        run.Installed("3.5.0.0");
         run.Do("click Update");
         run.WaitScreen("PASSWORD REQUIRED");
         run.Do("click PasswordPopup/Cancel").Do("click yes");
@@ -244,7 +235,7 @@ public class GameLifeTests
         using var run = new LauncherRun().Start();
         run.WaitScreen("(0.1 MB)");
         RealGame(run);
-        Installed(run, "3.6.2.0");
+        run.Installed("3.6.2.0");
         try
         {
             run.Do("click Close").Do("click Play");
@@ -267,7 +258,7 @@ public class GameLifeTests
         using var run = new LauncherRun().Start();
         run.WaitScreen("(0.1 MB)");
         RealGame(run);
-        Installed(run, "3.6.2.0");
+        run.Installed("3.6.2.0");
         try
         {
             run.Do("click Play");

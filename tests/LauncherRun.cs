@@ -135,6 +135,17 @@ public sealed class LauncherRun : IDisposable
         }
     }
 
+    // Decrypt's key is blank, so getVersion reads no version: gives the one it would have read, then goes on as it does.
+    public UpdaterManager Installed(string version)
+    {
+        Directory.CreateDirectory(App("IFSCL/IFSCL"));
+        var manager = UnityEngine.Object.FindObjectOfType<UpdaterManager>();
+        manager.currentVersion = global::Version.CreateFromFullNumber(version);
+        manager.SetStateWithOnlineData();
+        Do("screen");
+        return manager;
+    }
+
     public string Screen { get { return PlayerConsole.Screen(); } }
     public string Printed { get { return Output.ToString(); } }
 
