@@ -139,7 +139,9 @@ public class LauncherItselfTests
         using var run = new LauncherRun();
         run.SetConfig("curVerNum", "Rentavex", "1.5.0.0");
         File.WriteAllBytes(Path.Combine(run.Data, "builds/RentavexLauncher.html"), new byte[1572864]);
-        run.Start().WaitScreen("(1.5 MB)");
+        run.Start().WaitScreen("Current: 1.4.0 → Latest: 1.5.0");
+        Assert.True(run.Until(() => RentavexVersionManager.instance.onlineData.downloadSize != 0));
+        run.Do("click Close").Do("click Close").Do("click Options").Do("click Setting0");
         Assert.Contains("Current: 1.4.0 → Latest: 1.5.0 (1.5 MB)", run.Screen);
         Assert.Contains("Do you wish to install it?", run.Screen);
         run.Do("click Update");
