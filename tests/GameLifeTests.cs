@@ -109,6 +109,9 @@ public class GameLifeTests
         run.Start().WaitScreen("Do you wish to install it?");
         run.Do("click Install");
         run.WaitScreen("PASSWORD REQUIRED");
+        Assert.Contains("[OK] Validate (greyed)", run.Screen);
+        run.Do("click OK");
+        Assert.Contains("PASSWORD REQUIRED", run.Screen);
         run.Do("type Password wrong").Do("click OK");
         run.WaitScreen("Password mismatch");
         run.Do("type Password secret").Do("click OK");

@@ -183,6 +183,7 @@ public static class LauncherScene
         password.inputField.onValueChanged.AddPersistentListener(new UnityAction<string>(password.RefreshOk));
         password.checkText = Text("Check", pw);
         password.okButton = MakeButton("OK", pw, password.Check);
+        password.okButton.interactable = false;
         password.okText = password.okButton.GetComponentInChildren<TMP_Text>();
         MakeButton("Cancel", pw, password.Cancel, false);
         popups.password = password;
