@@ -46,6 +46,8 @@ public class GameLifeTests
         Assert.Contains("You're not running the latest version\n    Current: 3.5.0 → Latest: 3.6.2 (0.1 MB)", run.Screen);
         run.Installed("3.7.0.0");
         Assert.Contains("Your version (3.7.0) is newer than the latest available (3.6.2).", run.Screen);
+        run.Installed("0.36.2.0");
+        Assert.Contains("Current: 0.36.2 → Latest: 3.6.2", run.Screen);
     }
 
     [Fact]

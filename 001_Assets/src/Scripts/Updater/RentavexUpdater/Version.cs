@@ -173,7 +173,7 @@ public class Version {
 
 	public override bool Equals(object other) {
 		if(other == null) return false;
-		return (other is Version ? number == ((Version)other).number : false);
+		return (other is Version ? this == (Version)other : false);
 	}
 
 	public bool IsSameVersion(Version other) {
@@ -191,7 +191,7 @@ public class Version {
 		if((object)a == null && (object)b == null) return true;
 		if((object)a == null && ((object)b != null)) return false;
 		if((object)a != null && ((object)b == null)) return false;
-		return (a.number == b.number);
+		return (a.num1 == b.num1 && a.num2 == b.num2 && a.num3 == b.num3 && a.num4 == b.num4);
 	}
 	public static bool operator !=(Version a, Version b) { return !(a==b); }
 
