@@ -109,7 +109,7 @@ public class GameLifeTests
         using var run = new LauncherRun();
         Build(Path.Combine(run.Data, "builds/IFSCL.zip"), "secret", "IFSCL.x86_64=x", "IFSCL/readme.txt=r");
         run.Start().WaitScreen("Do you wish to install it?");
-        run.Do("click Install");
+        run.Do("click Close").Do("click Install");
         run.WaitScreen("PASSWORD REQUIRED");
         Assert.Contains("[OK] Validate (greyed)", run.Screen);
         run.Do("click OK");
@@ -118,6 +118,7 @@ public class GameLifeTests
         run.WaitScreen("Password mismatch");
         run.Do("type Password secret").Do("click OK");
         Assert.True(run.Until(() => File.Exists(run.App("IFSCL/IFSCL/readme.txt")) && !File.Exists(run.App("IFSCL.zip"))));
+        Assert.False(PopupsManager.Instance.background.gameObject.activeSelf);
     }
 
     [Fact]

@@ -93,6 +93,7 @@ public class PasswordPopup : MonoBehaviour
         if (!this.errored)
         {
             gameObject.SetActive(false);
+            PopupsManager.OnPopupClosed();
             check = null;
             cancel = null;
         }
