@@ -158,6 +158,9 @@ public class GameLifeTests
         Manager.currentVersion = global::Version.CreateFromFullNumber("3.3.0.0");
         Manager.CheckPatchAvailability();
         Assert.False(Manager.patchMode);
+        Manager.onlineData.patches = null;
+        run.Installed("3.5.0.0");
+        Assert.Contains("Current: 3.5.0 → Latest: 3.6.2 (0.1 MB)", run.Screen);
     }
 
     [Fact]

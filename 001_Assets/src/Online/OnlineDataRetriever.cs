@@ -392,7 +392,7 @@ public class OnlineDataRetriever
                                                 pd.versionPlus = ch3["version"].Value.EndsWith("+");
                                                 pd.URL = ch3["URL"].Value;
                                             }
-                                            else if (ch3.IsString)
+                                            else if (ch3.IsString && ch3.Value.Contains(';'))
                                             {
                                                 pd.version = Version.CreateFromFullNumber(ch3.Value.Split(';', 2)[0].TrimEnd('+'));
                                                 pd.versionPlus = ch3.Value.Split(';', 2)[0].EndsWith("+");
@@ -405,6 +405,7 @@ public class OnlineDataRetriever
                                     else if (ch2["patches"].IsString)
                                         foreach (string patch in ch2["patches"].Value.Split('\n'))
                                         {
+                                            if (!patch.Contains(';')) continue;
                                             PatchData pd = new PatchData();
                                             pd.version = Version.CreateFromFullNumber(patch.Split(';', 2)[0].TrimEnd('+'));
                                             pd.versionPlus = patch.Split(';', 2)[0].EndsWith("+");

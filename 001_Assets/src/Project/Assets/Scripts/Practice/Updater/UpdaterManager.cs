@@ -844,6 +844,10 @@ public class UpdaterManager : MonoBehaviour
                 if (returnFromPopup == -1)
                 {
                     Debug.LogError("Not enough space on the disk (required " + gameSize + ", available " + freeSpace + ")");
+                    if (!patchMode && Directory.Exists(gamePath + "_old"))
+                        Directory.Move(gamePath + "_old", gamePath);
+                    PlayerPrefs.DeleteKey("PendingInstallation_" + gameName);
+                    PlayerPrefs.Save();
                     errorCode = Localization.getPopup("notEnoughSpace");
                     state = State.Error;
                     yield break;
@@ -1262,7 +1266,7 @@ public class UpdaterManager : MonoBehaviour
 
     public void CheckPatchAvailability()
     {
-        if (onlineData.patches.Length != 0)
+        if (onlineData.patches != null && onlineData.patches.Length != 0)
         {
             int latestPatchId = -1;
             for (int i = 0; i < onlineData.patches.Length; i++) {
