@@ -140,7 +140,14 @@ public class OptionsCarrousel : MonoBehaviour
             return;
 
         curIndex = Mathf.Clamp(index, 0, buttons.Count - 1);
-        if (force) actives[curIndex] = true;
+        if (force)
+        {
+            if (curIndex == INSTALL) install = true;
+            else if (curIndex == UPDATE) update = true;
+            else if (curIndex == REPAIR) repair = true;
+            else if (curIndex == UNINSTALL) uninstall = true;
+            else cancel = true;
+        }
         if (actives[curIndex])
             buttons[curIndex].gameObject.SetActive(true);
         CheckButtons();

@@ -273,7 +273,7 @@ public class RentavexVersionManager : MonoBehaviour
 
     public static void UpdateRentavex()
     {
-        Application.OpenURL("http://" + (Localization.language == "fr" ? "www" : "en") + ".launcher-site.example/ifscl/download.cl");
+        Application.OpenURL("https://" + (Localization.language == "fr" ? "www" : "en") + ".launcher-site.example/ifscl/download.cl");
     }
 
     public void UpdateTranslations()

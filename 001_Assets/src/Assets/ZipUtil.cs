@@ -42,7 +42,7 @@ public class ZipUtil {
 	}
 
 	public static void Zip(string zipFileName, params string[] files) {
-		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(zipFileName));
+		System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(zipFileName)));
 		using (ZipFile zip = new ZipFile()) {
 			foreach (string file in files)
 				zip.AddFile(file, "");
