@@ -191,7 +191,7 @@ public class Version {
 		if((object)a == null && (object)b == null) return true;
 		if((object)a == null && ((object)b != null)) return false;
 		if((object)a != null && ((object)b == null)) return false;
-		return (a.num1 == b.num1 && a.num2 == b.num2 && a.num3 == b.num3 && a.num4 == b.num4);
+		return (a.IsSameVersion(b) && a.num4 == b.num4);
 	}
 	public static bool operator !=(Version a, Version b) { return !(a==b); }
 
