@@ -48,9 +48,9 @@ public class WindowManager : MonoBehaviour {
     public static void CloseConfirmed() {
         UpdaterManager[] ums = Transform.FindObjectsOfType<UpdaterManager>();
         foreach (UpdaterManager um in ums) {
-            if (um.canClose != 0) {
-                if (um.canClose == 1) um.CancelDownload();
-                else if (um.canClose == 2) um.CancelInstallation();
+            if (um.canClose != UpdaterManager.YesNo.No) {
+                if (um.canClose == UpdaterManager.YesNo.Yes) um.CancelDownload();
+                else if (um.canClose == UpdaterManager.YesNo.ReadyForInstall) um.CancelInstallation();
                 else um.Cancel();
             }
         }
@@ -120,15 +120,15 @@ public class WindowManager : MonoBehaviour {
         bool canClose = true;
         
         if (!RentavexVersionManager.instance.canClose) canClose = false;
-        foreach (UpdaterManager um in ums) if (um.canClose != 0) canClose = false;
+        foreach (UpdaterManager um in ums) if (um.canClose != UpdaterManager.YesNo.No) canClose = false;
 
         return canClose;
     }
 
     public static int CantCloseCode() {
-        int canClose = 0;
+        int canClose = UpdaterManager.YesNo.No;
 
-        foreach (UpdaterManager um in ums) if (um.canClose != 0 && um.canClose > canClose) canClose = um.canClose;
+        foreach (UpdaterManager um in ums) if (um.canClose != UpdaterManager.YesNo.No && um.canClose > canClose) canClose = um.canClose;
 
         return canClose;
     }

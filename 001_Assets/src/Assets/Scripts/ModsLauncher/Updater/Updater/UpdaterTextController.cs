@@ -41,7 +41,7 @@ public class UpdaterTextController : MonoBehaviour {
 				UpdateText();
 			});
 			linkedManager.updateDownloadDataCallback.AddListener(() => {
-				if(linkedManager.canClose != 0)
+				if(linkedManager.canClose != UpdaterManager.YesNo.No)
 					UpdateText();
 			});
 		}
