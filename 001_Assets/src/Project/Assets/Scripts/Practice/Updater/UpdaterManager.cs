@@ -152,7 +152,7 @@ public class UpdaterManager : MonoBehaviour
     public string gameName => game.ToString();
     public void SwitchTo(string newGameName)
     {
-        if (canClose != 0) return;
+        if (canClose != YesNo.No) return;
 
         Game newGame = Game.Nothing;
         if (!Enum.TryParse(newGameName, out newGame))
@@ -164,18 +164,16 @@ public class UpdaterManager : MonoBehaviour
     }
     
     // Close warning
-    public int canClose => state == State.Downloading ? 1 : state == State.Installing ? 2 : 0;
+    public int canClose => state == State.Downloading ? YesNo.Yes : state == State.Installing ? YesNo.ReadyForInstall : YesNo.No;
     
     // Installation location
     public bool gameInstalled
     {
         get
         {
-            var gamedir = gamePath;
-            if (!Directory.Exists(gamedir)) return false;
+            if (!Directory.Exists(gamePath)) return false;
             
-            var sadir = saLoc;
-            return Directory.Exists(sadir);
+            return Directory.Exists(saLoc);
         }
     }
 
@@ -666,7 +664,7 @@ public class UpdaterManager : MonoBehaviour
         {
             PopupsManager.Dialog.Show(DialogPopup.Type.Info, "downloadIncomplete");
             errorCode = Localization.getUpdaterManager("dlErrIncomplete");
-            Debug.LogError("Error on downloading data (" + gameName + ") " + Localization.getUpdaterManager("dlErrIncomplete", (string) "en"));
+            Debug.LogError("Error on downloading data (" + gameName + ") " + Localization.getUpdaterManager("dlErrIncomplete", "en"));
             state = State.Error;
             yield break;
         }
@@ -739,14 +737,14 @@ public class UpdaterManager : MonoBehaviour
         
         CheckDir(pathSave);
         
-        bool zip = false;
+        bool zipValid = false;
         try
         {
-            zip = ZipFile.CheckZip(zipPath);
+            zipValid = ZipFile.CheckZip(zipPath);
         }
-        catch { zip = false; }
+        catch { zipValid = false; }
 
-        if (!zip)
+        if (!zipValid)
         {
             PlayerPrefs.DeleteKey("PendingInstallation_" + gameName);
             PlayerPrefs.Save();
@@ -822,10 +820,10 @@ public class UpdaterManager : MonoBehaviour
         
         yield return Ninja.JumpToUnity;
         
-        using (ZipFile zip2 = ZipFile.Read(zipC))
+        using (ZipFile zipFile = ZipFile.Read(zipC))
         {
             long gameSize = 0;
-            foreach (ZipEntry entry in zip2)
+            foreach (ZipEntry entry in zipFile)
                 gameSize += entry.UncompressedSize;
             Debug.Log("Download size = " + Round.RoundToDecimals(gameSize / 1024f / 1024f, 2) + "MB / free space = " + Round.RoundToDecimals(freeSpace / 1024f / 1024f, 2) + "MB");
             
@@ -869,12 +867,12 @@ public class UpdaterManager : MonoBehaviour
             UseShellExecute        = false,
             CreateNoWindow         = true
         };
-        Process me = new Process();
-        me.StartInfo = info;
-        me.ErrorDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.LogError(e.Data); });
-        me.OutputDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.Log(e.Data); });
-        me.Exited += new EventHandler((sender, e) => { Debug.Log("Exit process: " + e); });
-        me.Start();
+        Process chmod = new Process();
+        chmod.StartInfo = info;
+        chmod.ErrorDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.LogError(e.Data); });
+        chmod.OutputDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.Log(e.Data); });
+        chmod.Exited += new EventHandler((sender, e) => { Debug.Log("Exit process: " + e); });
+        chmod.Start();
         Debug.Log("Running chmod 775 \"" + exePath + "\"");
         
         string removeFile = Path.Combine(gamePath, "FilesToRemoveOnPatch.txt");
@@ -932,12 +930,12 @@ public class UpdaterManager : MonoBehaviour
                 if (!Directory.Exists(path))
                     return true;
                 
-                var flag = true;
+                var available = true;
                 foreach (var dir in Directory.GetDirectories(path))
-                    flag = flag && IsDirectoryAvailable(dir);
+                    available = available && IsDirectoryAvailable(dir);
                 foreach (var file in Directory.GetFiles(path))
-                    flag = flag && IsDirectoryAvailable(file);
-                return flag;
+                    available = available && IsDirectoryAvailable(file);
+                return available;
             }
 
             if (!File.Exists(path))
@@ -1121,7 +1119,7 @@ public class UpdaterManager : MonoBehaviour
 
     public void Refresh()
     {
-        if (canClose == 0)
+        if (canClose == YesNo.No)
         {
             OnlineDataRetriever.Reset();
             Initialize();
@@ -1136,7 +1134,7 @@ public class UpdaterManager : MonoBehaviour
     void Update()
     {
         // Use F3 to switch game, use shift + F3 to switch back
-        if (Keyboard.current.f3Key.wasPressedThisFrame && !PopupsManager.AnyPopupOpen() && canClose == 0)
+        if (Keyboard.current.f3Key.wasPressedThisFrame && !PopupsManager.AnyPopupOpen() && canClose == YesNo.No)
         {
             var id = (int) game;
             
@@ -1160,7 +1158,7 @@ public class UpdaterManager : MonoBehaviour
             if ((DateTime.Now.Subtract(lastPlayingCheck)).TotalSeconds > 5)
             {
                 lastPlayingCheck = DateTime.Now;
-                var tmpA = isPlaying; // update
+                _ = isPlaying; // update
             }
         }
         
@@ -1325,7 +1323,7 @@ public class UpdaterManager : MonoBehaviour
         playButton.gameObject.SetActive(installed);
         gameDescription.gameObject.SetActive(!installed);
         
-        gameSwitchTabs.RefreshAvailability(canClose == 0);
+        gameSwitchTabs.RefreshAvailability(canClose == YesNo.No);
         
         if (!playButton.interactable || !playButton.gameObject.activeSelf)
             CheckKnownIssues();
@@ -1468,12 +1466,12 @@ public class UpdaterManager : MonoBehaviour
         DialogPopup.Type action = DialogPopup.Type.Nothing;
         UnityAction yes = null;
         
-        if (canClose == 1)
+        if (canClose == YesNo.Yes)
         {
             action = DialogPopup.Type.CancelDownload;
             yes    = CancelDownload;
         }
-        else if (canClose == 2)
+        else if (canClose == YesNo.ReadyForInstall)
         {
             action = DialogPopup.Type.CancelInstall;
             yes    = CancelInstallation;
