@@ -269,7 +269,7 @@ ColorBlockFromColors(new Color32(12, 135, 27, 255),
         foreach(OptionButton o in options)
             buttonWidth += o.assignedButton.GetComponent<RectTransform>().sizeDelta.x;
 
-        window.sizeDelta = new Vector2(130.2f + (float)Mathf.Max(buttonWidth, minWidth) + ((float)Mathf.Max(options.Count, 2) - 1) * buttonsContainer.GetComponent<HorizontalLayoutGroup>().spacing, window.sizeDelta.y);
+        window.sizeDelta = new Vector2(130.2f + Mathf.Max(buttonWidth, minWidth) + ((float)Mathf.Max(options.Count, 2) - 1) * buttonsContainer.GetComponent<HorizontalLayoutGroup>().spacing, window.sizeDelta.y);
         Canvas.ForceUpdateCanvases();
         
         //adjust height of the window
@@ -282,7 +282,7 @@ ColorBlockFromColors(new Color32(12, 135, 27, 255),
         {
             //adjust width
             minWidth = iter * buttonPrefab.GetComponent<RectTransform>().sizeDelta.x;
-            float newWidth = 130.2f + (float)Mathf.Max(buttonWidth, minWidth) + ((float)Mathf.Max(options.Count, iter) - 1) * buttonsContainer.GetComponent<HorizontalLayoutGroup>().spacing;
+            float newWidth = 130.2f + Mathf.Max(buttonWidth, minWidth) + ((float)Mathf.Max(options.Count, iter) - 1) * buttonsContainer.GetComponent<HorizontalLayoutGroup>().spacing;
             if (newWidth > Screen.width)
                 break;
 
@@ -389,8 +389,7 @@ ColorBlockFromColors(new Color32(12, 135, 27, 255),
 
     public Button.ButtonClickedEvent CreateButtonAction(UnityAction action)
     {
-        Button.ButtonClickedEvent e = new Button.ButtonClickedEvent();
-        return e.CreateEvent(Cancel).CreateEvent(action);
+        return new Button.ButtonClickedEvent().CreateEvent(Cancel).CreateEvent(action);
     }
 
     public static ColorBlock ColorBlockFromColors(Color32 normal,Color32 highlighted,Color32 pressed,Color32 disabled)
