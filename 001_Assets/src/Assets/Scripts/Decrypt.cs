@@ -15,41 +15,41 @@ public static class Decrypt
     /// <summary>
     /// Decrypts the provided text with the stored key
     /// </summary>
-    /// <param name="decad">The text to decrypt</param>
+    /// <param name="text">The text to decrypt</param>
     /// <returns>The decrypted string</returns>
-    public static string Destlit(string decad) => Destlit(decad, encryptedKey);
+    public static string Destlit(string text) => Destlit(text, encryptedKey);
     /// <summary>
     /// Decrypts the provided text with the provided key
     /// </summary>
-    /// <param name="decad">The text to be decrypted</param>
-    /// <param name="cne">The encryption key being used</param>
+    /// <param name="text">The text to be decrypted</param>
+    /// <param name="key">The encryption key being used</param>
     /// <returns>The decrypted text</returns>
-    public static string Destlit(string decad, string cne)
+    public static string Destlit(string text, string key)
     {
-        if (cne == "") return "";
-        String a = "";
-        for (int i = 0; i < decad.Length; i++)
+        if (key == "") return "";
+        String result = "";
+        for (int i = 0; i < text.Length; i++)
         {
-            if (decad[i] == cne[i % cne.Length]) a += decad[i].ToString();
-            else a += ((char)(decad[i] ^ cne[i % cne.Length])).ToString();
+            if (text[i] == key[i % key.Length]) result += text[i].ToString();
+            else result += ((char)(text[i] ^ key[i % key.Length])).ToString();
         }
-        return a;
+        return result;
     }
     public static void DecryptKey()
     {
         if (secondaryKey == "") return;
-        string f = "";
+        string decryptedKey = "";
         for (int i = 0; i < encryptedKey.Length; i++)
         {
-            if (encryptedKey[i] == secondaryKey[i % secondaryKey.Length]) f += encryptedKey[i].ToString();
-            else f += ((char)(encryptedKey[i] ^ secondaryKey[i % secondaryKey.Length])).ToString();
+            if (encryptedKey[i] == secondaryKey[i % secondaryKey.Length]) decryptedKey += encryptedKey[i].ToString();
+            else decryptedKey += ((char)(encryptedKey[i] ^ secondaryKey[i % secondaryKey.Length])).ToString();
         }
-        encryptedKey = f;
+        encryptedKey = decryptedKey;
     }
 
-    public static string Dealstca(string decad, int cne)
+    public static string Dealstca(string text, int shift)
     {
-        char[] characters = decad.ToCharArray();
+        char[] characters = text.ToCharArray();
         Tuple<int, int>[] ranges = {
             new Tuple<int, int>(48, 57),
             new Tuple<int, int>(65, 90),
@@ -63,16 +63,16 @@ public static class Decrypt
                 dividend += divisor;
             return dividend;
         }
-        for (int i = 0; i < decad.Length; i++)
+        for (int i = 0; i < text.Length; i++)
         {
-            int ascii = decad[i]; // converts the ith character in the string into its ASCII code
+            int ascii = text[i]; // converts the ith character in the string into its ASCII code
 
             foreach (Tuple<int, int> range in ranges)
             {
                 int min = range.Item1;
                 int max = range.Item2;
                 if (ascii >= min && ascii <= max)
-                    characters[i] = (char)(Modulo(ascii - min + cne, max - min + 1) + min);
+                    characters[i] = (char)(Modulo(ascii - min + shift, max - min + 1) + min);
             }
         }
 
