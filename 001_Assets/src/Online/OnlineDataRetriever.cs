@@ -492,8 +492,8 @@ public class OnlineDataRetriever
 
                 OnlineDataGamePlatform odgp = new OnlineDataGamePlatform();
 
-                string _curVerNum = csvReader.SafeParse("curVerNum" + pf, columnID, "9999.9999.9999.9999", false).Trim().Trim(',').Replace(",", ".");
-                odgp.curVerNum = Version.CreateFromFullNumber(_curVerNum);
+                string curVerNum = csvReader.SafeParse("curVerNum" + pf, columnID, "9999.9999.9999.9999", false).Trim().Trim(',').Replace(",", ".");
+                odgp.curVerNum = Version.CreateFromFullNumber(curVerNum);
 
                 odgp.earSupVerNum = Version.CreateFromFullNumber(csvReader.SafeParse("earSupVerNum" + pf, columnID, "9999.9999.9999.9999", false).Trim().Trim(',').Replace(",", "."));
 

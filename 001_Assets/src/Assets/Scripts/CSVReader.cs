@@ -71,7 +71,7 @@ public class CSVReader
             }
 
             //Second half of status setting. This checks what the next character is, based on the statuses determined above
-            if (c == '\n')
+            if (c == LINE_PARSER)
             {
                 //If we're inside an escape, keep the line break as part of the current line
                 if (isWithinEscape && (!isWithinDoubleEscape))
@@ -157,7 +157,7 @@ public class CSVReader
             }
 
             //The parser has either reached a comma or it hasn't
-            if (c == ',')
+            if (c == CELL_PARSER)
             {
                 //Only parse inside the escape if the parser isn't being nested in another escape (i.e. so someone could write ""something, and insert a comma into the CSV and it would appear)
                 if (isWithinEscape && (!isWithinDoubleEscape))

@@ -101,8 +101,7 @@ public class Version {
 
 		string[] numbers = fullNo.Split('.');
 		for(int i=0; i<numbers.Length; i++) {
-			int dontcareasdasdasdasdasdsad;
-			if(!int.TryParse(numbers[i], out dontcareasdasdasdasdasdsad)) {
+			if(!int.TryParse(numbers[i], out _)) {
 				numbers[i] = (i == 0 ? "-1" : "0");
 			}
 		}
