@@ -92,16 +92,13 @@ namespace Translations
 
         public override string ToString()
         {
-            string s = "";
-            s = "{ID : " + _ID + "} " +
+            return "{ID : " + _ID + "} " +
                 "{en : " + _en + "} " +
                 "{fr : " + _fr + "} " +
                 "{es : " + _es + "} " +
                 "{it : " + _it + "} " +
                 "{pl : " + _pl + "} " +
                 "{pt : " + _pt + "} ";
-
-            return s;
         }
 
         public string this[int i]
