@@ -46,14 +46,15 @@ public class AroundGameTests
     {
         using var run = new LauncherRun();
         Issues(run, "1,IFSCL,\"win/3.6.2.0\nlin/3.5.0.0\",Softlock,Blocks the menu.,Bloque le menu.\n"
-                  + "2,IFSCL,lin/3.5.0.0,Crash,Crashes at night.,Plante la nuit.\n"
-                  + "3,IFSCL,win/3.5.0.0,Crash,Windows only.,Windows seulement.\n"
-                  + "4,LyokoConquerors,lin/3.5.0.0,Crash,Other game.,Autre jeu.\n"
-                  + "5,IFSCL,lin/3.5.0.0,Crash,,Vide en anglais.\n");
+                  + "2,IFSCL,lin/3.5.0.0,Crash\n"
+                  + "3,IFSCL,lin/3.5.0.0,Crash,Crashes at night.,Plante la nuit.\n"
+                  + "4,IFSCL,win/3.5.0.0,Crash,Windows only.,Windows seulement.\n"
+                  + "5,LyokoConquerors,lin/3.5.0.0,Crash,Other game.,Autre jeu.\n"
+                  + "6,IFSCL,lin/3.5.0.0,Crash,,Vide en anglais.\n");
         Installed(run, "3.5.0.0");
         Assert.Contains("[KnownIssues] KNOWN ISSUES", run.Screen);
         run.Do("click KnownIssues");
-        // rows 3 to 5 (Windows, the other game, no English text) would come between these lines
+        // rows 2 and 4 to 6 (cut short, Windows, the other game, no English text) would come between these lines
         Assert.Matches(@"- Blocks the menu\.\s+- Crashes at night\.\s+There is an update available", run.Screen);
 
         run.Do("click ok").Do("click Language").Do("click es").Do("click KnownIssues");

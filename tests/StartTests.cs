@@ -15,4 +15,13 @@ public class StartTests
         run.Do("click LyokoConquerors");
         run.WaitScreen("This game is not available for your computer at the moment");
     }
+
+    [Fact]
+    public void ConfigCellsQuotedEmptyOrMissingFromAShortRowAreBlank()
+    {
+        using var run = new LauncherRun();
+        run.SetConfig("URL", "IFSCL", "\"\"");
+        File.WriteAllText(run.ConfigSheet, File.ReadAllText(run.ConfigSheet).Replace("trailerListID,,,", "trailerListID"));
+        run.Start().WaitScreen("Status: This game is not available at the moment");
+    }
 }

@@ -14,6 +14,7 @@ public class CSVReader
     public void SetCSVData(string newString)
     {
         csvString = newString;
+        lines.Clear();
 
         //Take every line and parse it into the lines list
         foreach (string line in GetEscapedLines())
@@ -137,7 +138,8 @@ public class CSVReader
                 }
                 else
                 {
-                    isWithinComma = true;
+                    //An opening quote pairs with none
+                    isWithinComma = isWithinEscape;
                 }
 
                 //If we're not already parsing inside a quote, but we are in one now, set this as such
@@ -205,6 +207,9 @@ public class CSVReader
     //Returns a string held in a CSVLine's list of strings
     public string GetCell(CSVLine line, int column)
     {
+        //A line shorter than the header has blank cells; a line not found passes its message on
+        if (column >= line.items.Count)
+            return line.ID.StartsWith("Notfound: ") ? line.ID : "";
         return line[column];
     }
 

@@ -588,17 +588,17 @@ public class OnlineDataRetriever
                 continue;
 
             Game game = Game.Nothing;
-            Enum.TryParse(csvLine.items[csvReader.GetColumnIDIndex("game")], true, out game);
+            Enum.TryParse(csvReader.GetCell(csvLine, csvReader.GetColumnIDIndex("game")), true, out game);
 
-            string[] builds = csvLine.items[csvReader.GetColumnIDIndex("builds")].Replace("\r\n", "\n").Replace("\n\r", "\n").Split('\n');
+            string[] builds = csvReader.GetCell(csvLine, csvReader.GetColumnIDIndex("builds")).Replace("\r\n", "\n").Replace("\n\r", "\n").Split('\n');
 
             KnownIssuesManager.Type type = KnownIssuesManager.Type.Generic;
-            Enum.TryParse(csvLine.items[csvReader.GetColumnIDIndex("type")], true, out type);
+            Enum.TryParse(csvReader.GetCell(csvLine, csvReader.GetColumnIDIndex("type")), true, out type);
 
             Dictionary<string, string> desc = new Dictionary<string, string>();
             foreach (string lang in Localization.languages)
                 if (csvReader.GetColumns().Contains("descr_" + lang))
-                    desc.Add(lang, csvLine.items[csvReader.GetColumnIDIndex("descr_" + lang)]);
+                    desc.Add(lang, csvReader.GetCell(csvLine, csvReader.GetColumnIDIndex("descr_" + lang)));
             KnownIssue ki = new KnownIssue(type, desc);
             foreach (string build in builds)
             {
