@@ -173,7 +173,10 @@ public class OnlineDataRetriever
 
         yield return StartCoroutine(LoadOnlineDataFromJSON(JSON.Parse(req.downloadHandler.text)));
         if (dataFormatError)
+        {
             yield return StartCoroutine(fallbackGetOnlineVersionData());
+            yield break;
+        }
 
         state = State.Obtained;
         Debug.Log("### Online data from main server");
@@ -237,7 +240,6 @@ public class OnlineDataRetriever
         {
             errorCode = "HTTP 0/Assuming no connexion";
             Debug.LogError("Error on downloading known issues data " + errorCode);
-            state = State.NoConnexion;
             yield break;
         }
 
