@@ -77,6 +77,11 @@ public class LauncherItselfTests
         {
             CultureInfo.CurrentUICulture = ui;
         }
+        using (var run = new LauncherRun())
+        {
+            File.WriteAllText(Path.Combine(run.Home, "prefs"), "Language\tstring\tde\n");
+            run.Start().WaitScreen("[Install] INSTALL");
+        }
         Assert.Equal("fr", Localization.GetLanguage(SystemLanguage.French));
         Assert.Equal("en", Localization.GetLanguage(SystemLanguage.Japanese));
         Assert.Equal("Paramètres", Localization.getSettings("settings", "fr"));

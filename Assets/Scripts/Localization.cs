@@ -98,7 +98,7 @@ public class Localization : MonoBehaviour
             }
             else
             {
-                if (language == "")
+                if (_language == "")
                 {
                     ChangeLanguage("en", sendUpdate);
                 }
