@@ -353,8 +353,8 @@ public class WindowManager : MonoBehaviour {
                     height = defaultHeight * tmpMult;
                 } else {
                     int tmpMult = 1;
-                    tmpMult = 1; while (resolution.width - bigPadding <= defaultWidth / tmpMult && resolution.height - smallPadding <= defaultWidth / tmpMult) tmpMult++; // Math.ceil
-                    tmpMult--; tmpMult = Mathf.Clamp(tmpMult, 1, minMult);
+                    tmpMult = 1; while (resolution.width - bigPadding < defaultWidth / tmpMult || resolution.height - smallPadding < defaultHeight / tmpMult) tmpMult++; // Math.ceil
+                    tmpMult = Mathf.Clamp(tmpMult, 1, minMult);
                     width = defaultWidth / tmpMult;
                     height = defaultHeight / tmpMult;
                 }
@@ -408,7 +408,7 @@ public class WindowManager : MonoBehaviour {
         string name = "";
         
         foreach (UpdaterManager um in ums) {
-            if (um.state == UpdaterManager.State.Downloading || um.state == UpdaterManager.State.Installing || (um.isPlaying && image != null)) {
+            if (um.state == UpdaterManager.State.Downloading || um.state == UpdaterManager.State.Installing || (um.isPlaying && image == null)) {
                 image = um.iconImage.sprite.texture;
                 name = um.game.ToString();
             }
