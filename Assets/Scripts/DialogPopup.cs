@@ -278,7 +278,7 @@ ColorBlockFromColors(new Color32(12, 135, 27, 255),
 
         //normalize 
         int iter = 3;
-        while(window.sizeDelta.y >= Screen.height || window.sizeDelta.x >= Screen.width || iter > 13)
+        while((window.sizeDelta.y >= Screen.height || window.sizeDelta.x >= Screen.width) && iter <= 13)
         {
             //adjust width
             minWidth = iter * buttonPrefab.GetComponent<RectTransform>().sizeDelta.x;
