@@ -181,7 +181,7 @@ namespace Translations
             AddRow ("autoRefresh_Time",    "Every {min} minutes",    "Chaque {min} minutes",       "Cada {min} minutos",     "Ogni {min} minuti",        "Co {min} minut",       "A cada {min} minutos");
             
             AddRow ("quality",    "Quality",   "Qualité",       "Calidad",     "Qualità",        "Jakość",       "Qualidade");
-            AddRow ("quality_0",    "Low",    "Moyenne",       "Baja",     "Bassa",        "Niska",       "Baixo");
+            AddRow ("quality_0",    "Low",    "Basse",       "Baja",     "Bassa",        "Niska",       "Baixo");
             AddRow ("quality_1",    "Medium",    "Normale",       "Media",     "Media",        "Średnia",       "Médio");
             AddRow ("quality_2",    "High",    "Elevée",       "Alta",     "Alta",        "Wysoka",       "Alto");
 
