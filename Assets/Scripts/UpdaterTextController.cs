@@ -34,7 +34,7 @@ public class UpdaterTextController : MonoBehaviour {
 
 	void Start () {
 		thisText = GetComponent<TMP_Text>();
-		if(thisText == null) enabled = false;
+		if(thisText == null) { enabled = false; return; }
 
 		if(linkedManager != null) {
 			linkedManager.updateStateCallback.AddListener((UpdaterManager.State s) => {
