@@ -97,14 +97,15 @@ public class SideButton : MonoBehaviour {
         if (mgr != null)
             updaterManager = mgr;
 
+        OnDestroy(); // the listeners of an earlier Start (Reload) go first
         if (updaterManager != null)
-            updaterManager.gameChangedCallback.AddListener(delegate () { Refresh(); });
+            updaterManager.gameChangedCallback.AddListener(Refresh);
 
         if (updaterManager != null)
             if (typeButton == TypeButton.InstallationFolder
                || typeButton == TypeButton.SavedDataFolder
                || typeButton == TypeButton.PluginsFolder)
-                updaterManager.updateStateCallback.AddListener(delegate (UpdaterManager.State s) { Refresh(); });
+                updaterManager.updateStateCallback.AddListener(RefreshOnState);
 
         switch (typeButton) {
             case TypeButton.Changelog:
@@ -159,6 +160,15 @@ public class SideButton : MonoBehaviour {
 
             cg.interactable = on;
             cg.alpha = on ? 1f : 0.4f;
+        }
+    }
+
+    void RefreshOnState(UpdaterManager.State s) { Refresh(); }
+
+    void OnDestroy() {
+        if (updaterManager != null) {
+            updaterManager.gameChangedCallback.RemoveListener(Refresh);
+            updaterManager.updateStateCallback.RemoveListener(RefreshOnState);
         }
     }
 
