@@ -94,6 +94,11 @@ public class AroundGameTests
         run.Do("click LyokoConquerors");
         run.WaitScreen("not available for your computer");
         Assert.DoesNotContain("[Trailer]", run.Screen);
+
+        // a picture that comes once a refresh has begun
+        data = Object.FindObjectOfType<UpdaterManager>().onlineData;
+        run.Do("key F5");
+        data.onDataUpdate.Invoke("trailerPic");
     }
 
     [Fact]

@@ -435,7 +435,7 @@ public class UpdaterManager : MonoBehaviour
                         if (type == "trailerPic")
                         {
                             trailerButton.Reload();
-                            onlineData.onDataUpdate -= updateTrailerPic;
+                            data.onDataUpdate -= updateTrailerPic;
                         }
                     };
                     onlineData.onDataUpdate += updateTrailerPic;
@@ -449,7 +449,7 @@ public class UpdaterManager : MonoBehaviour
                         if (type == "downloadSize")
                         {
                             updateStateCallback.Invoke(state);
-                            onlineData.onDataUpdate -= updateDownloadSize;
+                            data.onDataUpdate -= updateDownloadSize;
                         }
                     };
                     onlineData.onDataUpdate += updateDownloadSize;
@@ -465,7 +465,7 @@ public class UpdaterManager : MonoBehaviour
                                 if (type == "patches.downloadSize")
                                 {
                                     updateStateCallback.Invoke(state);
-                                    onlineData.onDataUpdate -= updatePatchesDownloadSize;
+                                    data.onDataUpdate -= updatePatchesDownloadSize;
                                 }
                             };
                             onlineData.onDataUpdate += updatePatchesDownloadSize;
@@ -531,6 +531,7 @@ public class UpdaterManager : MonoBehaviour
         }
         
         downloadingSetup = true;
+        OnlineDataGame data = onlineData;
         
         if (onlineData.versionIconSpr != null)
             iconImage.sprite = onlineData.versionIconSpr;
@@ -541,8 +542,8 @@ public class UpdaterManager : MonoBehaviour
             {
                 if (type == "versionIcon")
                 {
-                    iconImage.sprite = onlineData.versionIconSpr;
-                    onlineData.onDataUpdate -= updateVersionIcon;
+                    iconImage.sprite = data.versionIconSpr;
+                    data.onDataUpdate -= updateVersionIcon;
                 }
             };
             onlineData.onDataUpdate += updateVersionIcon;
@@ -558,8 +559,8 @@ public class UpdaterManager : MonoBehaviour
             {
                 if (type == "versionLogo")
                 {
-                    titleImage.sprite = onlineData.versionLogoSpr;
-                    onlineData.onDataUpdate -= updateVersionLogo;
+                    titleImage.sprite = data.versionLogoSpr;
+                    data.onDataUpdate -= updateVersionLogo;
                 }
             };
             onlineData.onDataUpdate += updateVersionLogo;
