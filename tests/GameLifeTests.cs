@@ -96,6 +96,7 @@ public class GameLifeTests
         run.WaitScreen("Downloading version 3.6.2: ");
         run.WaitScreen("Installation in progress (3.6.2)");
         Assert.True(run.Until(() => run.Log.Any(l => l.Contains("Installation finished after"))), string.Join("\n", run.Log));
+        Assert.True(run.Until(() => run.Log.Any(l => l.Contains("Exit process"))));
         Assert.True(File.GetUnixFileMode(run.App("IFSCL/IFSCL.x86_64")).HasFlag(UnixFileMode.UserExecute));
         Assert.True(File.Exists(run.App("IFSCL/IFSCL/readme.txt")));
         Assert.False(File.Exists(run.App("IFSCL/FilesToRemoveOnPatch.txt")));

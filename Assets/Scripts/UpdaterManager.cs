@@ -870,10 +870,13 @@ public class UpdaterManager : MonoBehaviour
         };
         Process chmod = new Process();
         chmod.StartInfo = info;
-        chmod.ErrorDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.LogError(e.Data); });
-        chmod.OutputDataReceived += new DataReceivedEventHandler((sender, e) => { Debug.Log(e.Data); });
+        chmod.ErrorDataReceived += new DataReceivedEventHandler((sender, e) => { if (e.Data != null) Debug.LogError(e.Data); });
+        chmod.OutputDataReceived += new DataReceivedEventHandler((sender, e) => { if (e.Data != null) Debug.Log(e.Data); });
         chmod.Exited += new EventHandler((sender, e) => { Debug.Log("Exit process: " + e); });
+        chmod.EnableRaisingEvents = true;
         chmod.Start();
+        chmod.BeginOutputReadLine();
+        chmod.BeginErrorReadLine();
         Debug.Log("Running chmod 775 \"" + exePath + "\"");
         
         string removeFile = Path.Combine(gamePath, "FilesToRemoveOnPatch.txt");
