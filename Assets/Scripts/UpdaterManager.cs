@@ -269,6 +269,7 @@ public class UpdaterManager : MonoBehaviour
 
         if (www.responseCode == 404L)
         {
+            www.Dispose();
             www = new UnityWebRequest(dataFile + Decrypt.Destlit(" \u007Fba"));
 
             www.downloadHandler = new DownloadHandlerBuffer();
@@ -278,12 +279,14 @@ public class UpdaterManager : MonoBehaviour
 
             if (www.responseCode == 404L)
             {
+                www.Dispose();
                 state = State.Uninstalled;
                 yield break;
             }
         }
         
         currentVersion = Version.CreateFromFullNumber(www.downloadHandler.text.Replace("\n", "."));
+        www.Dispose();
         SetStateWithOnlineData();
 
         var pathFile = new Uri(saLoc + Decrypt.Destlit("jjntL")).AbsoluteUri;
@@ -295,6 +298,7 @@ public class UpdaterManager : MonoBehaviour
 
         if (wwwP.responseCode == 404L)
         {
+            wwwP.Dispose();
             wwwP = new UnityWebRequest(pathFile + Decrypt.Destlit(" \u007Fba"));
 
             wwwP.downloadHandler = new DownloadHandlerBuffer();
@@ -304,12 +308,14 @@ public class UpdaterManager : MonoBehaviour
 
             if (wwwP.responseCode == 404L)
             {
+                wwwP.Dispose();
                 SavedDataPath = "";
                 yield break;
             }
         }
 
         SavedDataPath = wwwP.downloadHandler.text.Replace('\\', '/').Trim().Trim('/').Replace('/', Path.DirectorySeparatorChar);
+        wwwP.Dispose();
         
         var enums = Enum.GetNames(typeof(Environment.SpecialFolder));
         foreach (var entry in enums)
@@ -332,6 +338,7 @@ public class UpdaterManager : MonoBehaviour
 
         if (www.responseCode == 404L)
         {
+            www.Dispose();
             www = new UnityWebRequest(dataFile + Decrypt.Destlit("G%j{{"));
             www.downloadHandler = new DownloadHandlerTexture();
             www.SendWebRequest();
@@ -354,6 +361,7 @@ public class UpdaterManager : MonoBehaviour
 
         if (www2.responseCode == 404L)
         {
+            www2.Dispose();
             www2 = new UnityWebRequest(dataFile + Decrypt.Destlit("Z%j{{"));
             www2.downloadHandler = new DownloadHandlerTexture();
             www2.SendWebRequest();
@@ -396,6 +404,8 @@ public class UpdaterManager : MonoBehaviour
             if (t != null)
                 titleImage.sprite = Sprite.Create(t, new Rect(0, 0, t.width, t.height), titleImage.GetComponent<RectTransform>().pivot);
         }
+        www.Dispose();
+        www2.Dispose();
     }
 
     IEnumerator getOnlineVersionData()
