@@ -490,8 +490,7 @@ public class UpdaterManager : MonoBehaviour
                             if (type == "knownIssues")
                             {
                                 CheckKnownIssues();
-                                if (onlineData != null)
-                                    onlineData.onDataUpdate -= updateKnownIssues;
+                                data.onDataUpdate -= updateKnownIssues;
                             }
                         };
                         onlineData.onDataUpdate += updateKnownIssues;
